@@ -14,7 +14,7 @@ namespace PluginUtils {
 	{
 		private readonly string licensePath;
 		private readonly string appName;
-		const string uri = "https://license-api.example/first_deployment_stage/myresource/";
+		static string uri => Environment.GetEnvironmentVariable("LICENSE_API_URI") ?? "https://license-api.example/first_deployment_stage/myresource/";
 		
 		readonly HttpClient client;
 		const int trialDays = 30;

@@ -16,7 +16,7 @@ namespace PluginUtils.ErrorLogging
 
     public static class Logger
     {
-        const string uri = "https://error-log.example/prod/myresource/";
+        static string uri => Environment.GetEnvironmentVariable("ERROR_LOG_URI") ?? "https://error-log.example/prod/myresource/";
 
         public static void LogError(Exception e, string appName, int version = 0) {
             LogError(ExceptionString(e), appName, version);
