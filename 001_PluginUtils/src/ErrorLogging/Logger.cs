@@ -34,7 +34,7 @@ namespace PluginUtils.ErrorLogging
 
                 // A new client with a 10 second timeout is made on each call, so logging can block
                 // for up to that long.
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.Timeout = TimeSpan.FromSeconds(10);
                 string postInput = IO.Serialize(new ErrorPackage(fullMessage), true);
                 var content = new StringContent(postInput, Encoding.UTF8, "application/json");
@@ -46,7 +46,7 @@ namespace PluginUtils.ErrorLogging
                 }
                 catch (Exception) {
                 }
-                var result = postTask.Result;
+                using var result = postTask.Result;
 
 
             }

@@ -105,7 +105,7 @@ namespace PluginUtils.SoftwareUpdating
                 }
                 catch (System.Exception)
                 {
-                    return;
+                    throw;
                 }
             }
         }
