@@ -19,10 +19,10 @@ namespace PluginUtils
             var parentDirectory = Directory.GetParent(assemblyDirectory)?.FullName;
             if (!string.IsNullOrEmpty(parentDirectory))
             {
-                var assetsUrl = Path.Combine(parentDirectory, "Assets");
-                if (Directory.Exists(assetsUrl))
+                var parentAssetsPath = Path.Combine(parentDirectory, "Assets");
+                if (Directory.Exists(parentAssetsPath))
                 {
-                    return assetsUrl;
+                    return parentAssetsPath;
                 }
             }
 
@@ -72,7 +72,7 @@ namespace PluginUtils
         }
 
         public static string GetChonkSettingsPath() {
-            return Path.Combine(GetAppDataDirectoryApp("Chonk"), "chonk_settings.json");
+            return Path.Combine(GetAppDataDirectoryApp(AppNames.Chonk), "chonk_settings.json");
         }
 
         public static void EnsureAppDataFolderExistence(string appName) {

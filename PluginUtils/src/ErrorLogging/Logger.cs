@@ -60,10 +60,10 @@ namespace PluginUtils.ErrorLogging
             try {
                 string appdataFolder = Utilities.GetAppDataDirectoryApp(appName);
                 string logPath = System.IO.Path.Combine(appdataFolder, "log.txt");
-                string prompt = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + message;
+                string logLine = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + message;
                 // Whether this appends or overwrites is up to IO.WriteFile; any failure is ignored
                 // so logging never throws.
-                Utils.IO.WriteFile(logPath, prompt);
+                Utils.IO.WriteFile(logPath, logLine);
             }
             catch {
                 //nothing to do here
