@@ -136,7 +136,7 @@ namespace PluginUtils {
 					return "";
 				case QueryResult.Error1:
                     // The Chonk plug-in gets its own upgrade page.
-                    if (appName == "Chonk") return string.Format("The Chonk license is not valid anymore. Please upgrade to Pro on www.plugin-shop.example/chonk");
+                    if (appName == AppNames.Chonk) return "The Chonk license is not valid anymore. Please upgrade to Pro on www.plugin-shop.example/chonk";
 					return string.Format("The {0} license is not valid anymore. Please upgrade to Pro on www.plugin-shop.example",appName);
 				case QueryResult.Ok3:
 					return string.Format("{0} Trial successfully activated.", appName);

@@ -5,8 +5,6 @@ using System.IO.Compression;
 using System.Net;
 using System.Windows;
 using Utils;
-using IO = Utils.IO;
-using TheSoftware = PluginUtils.SoftwareUpdating.Software;
 
 namespace PluginUtils.SoftwareUpdating
 {
@@ -54,7 +52,7 @@ namespace PluginUtils.SoftwareUpdating
             var process = new Process();
             process.StartInfo.FileName = exePath;
 
-            if (softwareState.Software == TheSoftware.Revit || softwareState.Software == TheSoftware.Revit2024)
+            if (softwareState.Software == Software.Revit || softwareState.Software == Software.Revit2024)
             {
                 process.StartInfo.Verb = "runas";  // This requests elevation of privileges
                 process.StartInfo.UseShellExecute = true;  // Needed for elevation
@@ -85,12 +83,12 @@ namespace PluginUtils.SoftwareUpdating
                 );
 
             string url = $"https://downloads.example/release/PlanFinder{softwareState.Software.ToCustomString()}Updater.zip";
-            string tempPlanFinderExePath = tempPlanFinderDirectory + $"//PlanFinder{softwareState.Software.ToCustomString()}.zip";
-            DownloadFile(url, tempPlanFinderExePath);
+            string tempPlanFinderZipPath = tempPlanFinderDirectory + $"//PlanFinder{softwareState.Software.ToCustomString()}.zip";
+            DownloadFile(url, tempPlanFinderZipPath);
 
-            ZipFile.ExtractToDirectory(tempPlanFinderExePath, tempPlanFinderNewVersionDirectory);
+            ZipFile.ExtractToDirectory(tempPlanFinderZipPath, tempPlanFinderNewVersionDirectory);
 
-            IO.RemoveFileIfExists(tempPlanFinderExePath);
+            IO.RemoveFileIfExists(tempPlanFinderZipPath);
 
             return tempPlanFinderCurrentVersionDirectory;
         }
